@@ -1,6 +1,8 @@
 using CommandLine;
 using System;
 
+[assembly: log4net.Config.XmlConfigurator]
+
 namespace XamlSilverlightGenerator
 {
 
