@@ -92,9 +92,10 @@ namespace Microsoft.Silverlight.Build.Tasks
                     var name = (string)element.Attribute(X + "Name") ?? (string)element.Attribute("Name");
                     if (name != null)
                     {
-                        type.Members.Add(new CodeMemberField(TypeOf(element), name) { Attributes = MemberAttributes.Assembly });
+                        var elementType = TypeOf(element);
+                        type.Members.Add(new CodeMemberField(elementType, name) { Attributes = MemberAttributes.Assembly });
                         initialize.Statements.Add(new CodeAssignStatement(new CodeFieldReferenceExpression(self, name),
-                            new CodeCastExpression(TypeOf(element), new CodeMethodInvokeExpression(self, "FindName", new CodePrimitiveExpression(name)))));
+                            new CodeCastExpression(elementType, new CodeMethodInvokeExpression(self, "FindName", new CodePrimitiveExpression(name)))));
                     }
                 }
                 type.Members.Add(initialize);
@@ -126,7 +127,7 @@ namespace Microsoft.Silverlight.Build.Tasks
             {
                 return new CodeTypeReference(element.Name.LocalName);
             }
-            return new CodeTypeReference(xmlNamespace.Substring(14).Split(';')[0] + "." + element.Name.LocalName);
+            return new CodeTypeReference(xmlNamespace.Substring("clr-namespace:".Length).Split(';')[0] + "." + element.Name.LocalName);
         }
     }
 }
