@@ -27,9 +27,9 @@ namespace XamlSilverlightGenerator
 
             try
             {
-                // A missing list in the JSON leaves the property null, so ToList throws and the
-                // catch below leaves the remaining lists empty.
-                data = JsonConvert.DeserializeObject<XamlSilverlightCommndLineArgs>(File.ReadAllText(filepath));
+                // An empty or null JSON keeps the empty data; a missing list leaves the property
+                // null, so ToList throws and the catch below leaves the remaining lists empty.
+                data = JsonConvert.DeserializeObject<XamlSilverlightCommndLineArgs>(File.ReadAllText(filepath)) ?? data;
                 applications = data.ApplicationXamlList as List<string> ?? data.ApplicationXamlList.ToList();
                 pages = data.PageXamlList as List<string> ?? data.PageXamlList.ToList();
             }
@@ -40,8 +40,7 @@ namespace XamlSilverlightGenerator
                 Log.WarnFormat("DOTNET.0138:An unexpected exception occured during the processing of XAML files. The exception message is: {0}", ex.Message);
             }
 
-            // Null or empty entries are filtered out for the compiler but not from the returned
-            // paths below.
+            // Null or empty entries are filtered out for the compiler and from the returned paths.
             var xamlSilverlight = new CompileXaml()
             {
                 // List all of the application xaml item
@@ -79,7 +78,7 @@ namespace XamlSilverlightGenerator
 
             // Return path files with .g extention
             // applications and pages are the original filenames
-            return applications.Concat(pages)
+            return applications.Concat(pages).Where(e => !string.IsNullOrEmpty(e))
                                 .Select(e => Path.Combine(data.OutputPath, Path.GetFileNameWithoutExtension(e) + ".g" + data.SourceExtension));
 
         }

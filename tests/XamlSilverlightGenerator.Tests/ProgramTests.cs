@@ -53,6 +53,15 @@ namespace XamlSilverlightGenerator.Tests
         }
 
         [Fact]
+        public void EmptyEntryGivesNoPath()
+        {
+            var file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "command.json");
+            File.WriteAllText(file, "{\"OutputPath\": \"obj\", \"ApplicationXamlList\": [\"\"], \"PageXamlList\": []}");
+
+            Assert.Empty(XamlSilverlightPreprocessor.GenerateXamlSource(file));
+        }
+
+        [Fact]
         public void CommandFileThatIsNotJsonIsLoggedAsWarning()
         {
             var folder = Directory.CreateTempSubdirectory().FullName;
@@ -62,6 +71,9 @@ namespace XamlSilverlightGenerator.Tests
 
             Assert.Contains("WARN DOTNET.0138", output);
             Assert.Contains("Unexpected character encountered while parsing value: n.", output);
+
+            File.WriteAllText(Path.Combine(folder, "command.json"), "null");
+            Assert.Equal(0, Run(folder, "-f", "command.json").ExitCode);
         }
 
         /// <summary>
